@@ -186,7 +186,9 @@ internal class Program
         var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
 
         // Blocks on the request; a non-success status is not thrown, its body is just returned.
-        var postAsyncTask = httpClient.PostAsync("https://results.example/addSession.php", stringContent);
+        var postAsyncTask = httpClient.PostAsync(
+            Environment.GetEnvironmentVariable("ADD_SESSION_ENDPOINT") ?? Constants.AddSessionEndpoint,
+            stringContent);
 
         postAsyncTask.Wait();
             

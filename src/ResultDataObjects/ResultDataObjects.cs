@@ -57,6 +57,7 @@ namespace UDPRaceResultScraper.ResultDataObjects
             {
                 IsHuman = isHuman,
                 Team = participantData.m_teamId,
+                Nationality = participantData.m_nationality,
                 CarRaceNumber = participantData.m_raceNumber,
                 BestLap = TimeSpan.FromMilliseconds(BitConverter.ToUInt32(finalClassification.m_bestLapTimeInMS, 0)),
                 TotalRaceLength = TimeSpan.FromSeconds(BitConverter.ToDouble(finalClassification.m_totalRaceTime, 0)),
