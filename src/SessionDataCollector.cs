@@ -171,7 +171,7 @@ internal class SessionDataCollector
     private List<ParticipantData> ParseParticipants(byte[] bytes)
     {
         var participantPacket =
-            ByteToStructParser.Parse<ParticipantsPacket>(bytes, 1306);
+            ByteToStructParser.Parse<ParticipantsPacket>(bytes, 1350);
 
         // Splits the raw participant bytes into 60-byte records, keeping only the active cars.
         return participantPacket.m_participants

@@ -12,8 +12,7 @@ internal class SessionJsonAsObject
     public byte NumberOfVirtualSafetyCars { get; private set; }
     public byte NumberOfRedFlags { get; private set; }
     /// <summary>
-    /// SessionID takes only the first two bytes of the link identifier, so two sessions whose
-    /// identifiers differ only in higher bytes map to the same ID here.
+    /// SessionID is the session's 4-byte link identifier.
     /// </summary>
     public static SessionJsonAsObject FromStruct(UDPRaceResultScraper.Specification.Packets.SessionPacket sessionPacket)
     {
@@ -23,7 +22,7 @@ internal class SessionJsonAsObject
             Type = GetSessionType(sessionPacket.m_sessionType),
             LapGoal = sessionPacket.m_totalLaps,
             AiDifficulty = sessionPacket.m_aiDifficulty,
-            SessionID = BitConverter.ToUInt16(sessionPacket.m_sessionLinkIdentifier, 0),
+            SessionID = BitConverter.ToUInt32(sessionPacket.m_sessionLinkIdentifier, 0),
             NumberOfFullSafetyCars = sessionPacket.m_numSafetyCarPeriods,
             NumberOfVirtualSafetyCars = sessionPacket.m_numVirtualSafetyCarPeriods,
             NumberOfRedFlags = sessionPacket.m_numRedFlagPeriods

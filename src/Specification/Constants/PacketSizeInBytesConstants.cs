@@ -10,7 +10,7 @@ namespace UDPRaceResultScraper.Specification.Constants
         /// Must cover every field of SessionPacket up to the last one read.
         /// </summary>
         public const int SessionPacket = 753;
-        public const int ParticipantsPacket = 1306;
+        public const int ParticipantsPacket = 1350;
         public const int FinalClassificationPacket = 1020;
         public const int LapDataPacket = 1285; // 57 * 22 + 2 + 29
         public const int EventPacket = 45;

@@ -133,8 +133,7 @@ namespace UDPRaceResultScraper.Specification.Packets
     }
     
     /// <summary>
-    /// 29 + 1 + 60 * 22 = 1350, which differs from PacketSizeInBytesConstants.ParticipantsPacket
-    /// (1306). Parse copies only the size passed in.
+    /// 29 + 1 + 60 * 22 = 1350, matching PacketSizeInBytesConstants.ParticipantsPacket.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 4, CharSet = CharSet.Unicode)]
     internal struct ParticipantsPacket
