@@ -48,7 +48,7 @@ internal class Program
         }
     }
 
-    private static void CollectAndBackupAndSendSessionData(Config config, UdpDataGrammFromLocalReceiver udpDataGrammFromLocalReceiver)
+    internal static void CollectAndBackupAndSendSessionData(Config config, UdpDataGrammFromLocalReceiver udpDataGrammFromLocalReceiver)
     {
         var sessionDataHolder = SessionDataCollector.CollectSessionData(config, udpDataGrammFromLocalReceiver);
 
@@ -76,7 +76,7 @@ internal class Program
     /// Builds the posted document; events keep vehicle indices, which are translated to race
     /// numbers through raceNumbersByVehicleIdx.
     /// </summary>
-    private static JToken CreateJToken(
+    internal static JToken CreateJToken(
         Config config,
         SessionDataHolder sessionDataHolder)
     {
@@ -203,7 +203,7 @@ internal class Program
     /// Logs to console and to a timestamped text file in Documents; a failure while saving is only
     /// printed, never rethrown.
     /// </summary>
-    private static void WriteExceptionToNewTxtUnderDocuments(Exception e)
+    internal static void WriteExceptionToNewTxtUnderDocuments(Exception e)
     {
         var borderLine = new string('=', 5);
 
