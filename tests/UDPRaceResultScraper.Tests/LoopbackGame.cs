@@ -52,11 +52,20 @@ internal sealed class LoopbackGame : IDisposable
         return RunWithinTenSeconds(() => SessionDataCollector.CollectSessionData(config, Receiver));
     }
 
+    internal void CollectAndBackupAndSendSessionData(Config config)
+    {
+        RunWithinTenSeconds(() =>
+        {
+            Program.CollectAndBackupAndSendSessionData(config, Receiver);
+            return 0;
+        });
+    }
+
     /// <summary>
     /// The receiver blocks until a datagram comes, so a missing packet fails the test instead of
     /// hanging it.
     /// </summary>
-    internal static T RunWithinTenSeconds<T>(Func<T> run)
+    private static T RunWithinTenSeconds<T>(Func<T> run)
     {
         var task = Task.Run(run);
 

@@ -33,11 +33,7 @@ public class ProgramTests
         };
         game.Send(LoopbackGame.LoadRaceFile("online-race.json"));
 
-        LoopbackGame.RunWithinTenSeconds(() =>
-        {
-            Program.CollectAndBackupAndSendSessionData(config, game.Receiver);
-            return 0;
-        });
+        game.CollectAndBackupAndSendSessionData(config);
 
         var backupFile = Assert.Single(Directory.GetFiles(Path.Combine(temporaryHome.DocumentsFolder, "F1Data")));
         var document = JObject.Parse(File.ReadAllText(backupFile));
@@ -64,11 +60,7 @@ public class ProgramTests
         Console.SetOut(output);
         game.Send(LoopbackGame.LoadRaceFile("aborted-race.json"));
 
-        LoopbackGame.RunWithinTenSeconds(() =>
-        {
-            Program.CollectAndBackupAndSendSessionData(LoadConfigOrNullCommand.Load()!, game.Receiver);
-            return 0;
-        });
+        game.CollectAndBackupAndSendSessionData(LoadConfigOrNullCommand.Load()!);
 
         Assert.Contains("Session was aborted", output.ToString());
         Assert.False(Directory.Exists(Path.Combine(temporaryHome.DocumentsFolder, "F1Data")));
