@@ -17,8 +17,13 @@ internal class Program
     {
         var config = LoadConfigOrNullCommand.Load();
         
+        // Load has already said where config.json was expected, so the program ends there.
+        if (config == null)
+        {
+            return;
+        }
+
         Console.WriteLine("Config:");
-        // config is null when the file is missing, so this line throws before listening starts.
         Console.WriteLine(config.ToString());
 
         while (true)
@@ -181,7 +186,7 @@ internal class Program
 
     private static string SendJsonToAddSessionEndpointAndReturnBody(string json)
     {
-        var httpClient = new HttpClient();
+        using var httpClient = new HttpClient();
             
         var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
 
@@ -191,8 +196,10 @@ internal class Program
             stringContent);
 
         postAsyncTask.Wait();
+
+        using var response = postAsyncTask.Result;
             
-        var readContentAsStringTask = postAsyncTask.Result.Content.ReadAsStringAsync();
+        var readContentAsStringTask = response.Content.ReadAsStringAsync();
             
         readContentAsStringTask.Wait();
 
