@@ -81,17 +81,17 @@ internal class SessionDataCollector
 
     private static PacketID ParsePacketId(byte[] data)
     {
-        var header = ByteToStructParser.Parse<PacketHeader>(data, 29);
+        var header = ByteToStructParser.Parse<PacketHeader>(data, PacketDataSizeInBytesConstants.PacketHeader);
         return (PacketID) header.m_packetId;
     }
 
     private void SetSessionPacketIfMultiplayer(byte[] bytes)
     {
         var sessionPacket =
-            ByteToStructParser.Parse<SessionPacket>(bytes, 753);
+            ByteToStructParser.Parse<SessionPacket>(bytes, PacketSizeInBytesConstants.SessionPacket);
 
         // Only game mode 7 starts collection; other sessions leave SessionPacket unset.
-        if (sessionPacket.m_gameMode == 7)
+        if (sessionPacket.m_gameMode == GameModeIds.OnlineCustom)
         {
             SessionDataHolder.SessionPacket = sessionPacket;
             
@@ -171,13 +171,13 @@ internal class SessionDataCollector
     private List<ParticipantData> ParseParticipants(byte[] bytes)
     {
         var participantPacket =
-            ByteToStructParser.Parse<ParticipantsPacket>(bytes, 1350);
+            ByteToStructParser.Parse<ParticipantsPacket>(bytes, PacketSizeInBytesConstants.ParticipantsPacket);
 
         // Splits the raw participant bytes into 60-byte records, keeping only the active cars.
         return participantPacket.m_participants
-            .Batch(60)
+            .Batch(PacketDataSizeInBytesConstants.ParticipantData)
             .Take(participantPacket.m_numActiveCars)
-            .Select(b => ByteToStructParser.Parse<ParticipantData>(b.ToArray(), 60))
+            .Select(b => ByteToStructParser.Parse<ParticipantData>(b.ToArray(), PacketDataSizeInBytesConstants.ParticipantData))
             .ToList();
     }
 
@@ -186,14 +186,14 @@ internal class SessionDataCollector
         if (SessionDataHolder.FinalClassificationDatas == null)
         {
             var finalClassificationPacket =
-                ByteToStructParser.Parse<FinalClassificationPacket>(bytes, 1020);
+                ByteToStructParser.Parse<FinalClassificationPacket>(bytes, PacketSizeInBytesConstants.FinalClassificationPacket);
 
             // Only the first final classification is used; speed trap data is snapshotted by
             // reference at that point and keeps updating afterwards.
             SessionDataHolder.FinalClassificationDatas = finalClassificationPacket.m_classificationData
-                .Batch(45)
+                .Batch(PacketDataSizeInBytesConstants.FinalClassificationData)
                 .Take(finalClassificationPacket.m_numCars)
-                .Select(b => ByteToStructParser.Parse<FinalClassificationData>(b.ToArray(), 45))
+                .Select(b => ByteToStructParser.Parse<FinalClassificationData>(b.ToArray(), PacketDataSizeInBytesConstants.FinalClassificationData))
                 .ToList();
 
             SessionDataHolder.FinalSpeedTrapDatas = SpeedTrapDatas;
@@ -202,15 +202,15 @@ internal class SessionDataCollector
 
     private void ProcessLapPacket(byte[] bytes)
     {
-        var lapDataPacket = ByteToStructParser.Parse<LapDataPacket>(bytes, 1285);
+        var lapDataPacket = ByteToStructParser.Parse<LapDataPacket>(bytes, PacketSizeInBytesConstants.LapDataPacket);
 
         var playerId = (byte) 0;
 
         // Position in the packet is the vehicle index; more than 22 entries would overflow the
         // arrays.
         foreach (var lapData in lapDataPacket.m_lapData
-                     .Batch(57)
-                     .Select(b => ByteToStructParser.Parse<LapData>(b.ToArray(), 57)))
+                     .Batch(PacketDataSizeInBytesConstants.LapData)
+                     .Select(b => ByteToStructParser.Parse<LapData>(b.ToArray(), PacketDataSizeInBytesConstants.LapData)))
         {
             lastLapNumByPlayerIdx[playerId]
                 = lapData.m_currentLapNum;
@@ -226,15 +226,15 @@ internal class SessionDataCollector
 
     private void ProcessEventPacket(byte[] bytes)
     {
-        var eventPacket = ByteToStructParser.Parse<EventPacket>(bytes, 45);
+        var eventPacket = ByteToStructParser.Parse<EventPacket>(bytes, PacketSizeInBytesConstants.EventPacket);
 
         // Event codes are four ASCII characters; unknown codes are ignored.
         switch (Encoding.UTF8.GetString(eventPacket.m_eventStringCode))
         {
-            case "OVTK":
+            case EventStringCodes.Overtake:
                 
                 var overtakeEventData = ByteToStructParser.Parse<OvertakeEventData>(
-                    eventPacket.m_eventDetails, 2);
+                    eventPacket.m_eventDetails, PacketDataSizeInBytesConstants.OvertakeEventData);
                     
                 SessionDataHolder.Overtakes.Add(new Overtake(
                     overtakeEventData,
@@ -242,21 +242,21 @@ internal class SessionDataCollector
                     LastLapNumOf(overtakeEventData.beingOvertakenVehicleIdx)));
                 break;
             
-            case "PENA":
+            case EventStringCodes.PenaltyIssued:
                 SessionDataHolder.PenaltyEventDatas.Add(ByteToStructParser.Parse<PenaltyEventData>(
-                    eventPacket.m_eventDetails, 7));
+                    eventPacket.m_eventDetails, PacketDataSizeInBytesConstants.PenaltyEventData));
                 break;
 
-            case "SCAR":
+            case EventStringCodes.SafetyCar:
 
                 SessionDataHolder.SafetyCarEventDatas.Add(
                     new EventDataWithLapNumOfP1<SafetyCarEventData>(
                         lastLapNumByPlayerIdx.Max(),
                         ByteToStructParser.Parse<SafetyCarEventData>(
-                            eventPacket.m_eventDetails, 2)));
+                            eventPacket.m_eventDetails, PacketDataSizeInBytesConstants.SafetyCarEventData)));
                 break;
             
-            case "RDFL":
+            case EventStringCodes.RedFlag:
                 SessionDataHolder.LapOfP1OnRedFlags.Add(lastLapNumByPlayerIdx.Max());
                 break;
         }

@@ -152,11 +152,7 @@ namespace UDPRaceResultScraper.Specification.Packets
     [StructLayout(LayoutKind.Sequential, Pack = 4, CharSet = CharSet.Unicode)]
     internal struct FinalClassificationPacket
     {
-        /// <summary>
-        /// Literal 29 equals PacketDataSizeInBytesConstants.PacketHeader, and the two must stay in
-        /// step.
-        /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 29)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = PacketDataSizeInBytesConstants.PacketHeader)]
         public byte[] m_header;
 
         /// <summary>
@@ -196,7 +192,7 @@ namespace UDPRaceResultScraper.Specification.Packets
         /// The event packet is the header, a 4-byte ASCII code and a 12-byte union whose layout
         /// depends on the code.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 29)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = PacketDataSizeInBytesConstants.PacketHeader)]
         public byte[] m_header;
 
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
