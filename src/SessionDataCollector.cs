@@ -22,7 +22,7 @@ internal class SessionDataCollector
     /// <summary>
     /// Sized for 22 cars, the count of lap data entries handled per packet.
     /// </summary>
-    private byte[] lastLapNumByPlayerIdx = new byte[22];
+    private byte[] lastLapNumByVehicleIdx = new byte[22];
     private SpeedTrapData[] SpeedTrapDatas = new SpeedTrapData[22];
 
     private SessionDataCollector(
@@ -204,7 +204,7 @@ internal class SessionDataCollector
     {
         var lapDataPacket = ByteToStructParser.Parse<LapDataPacket>(bytes, PacketSizeInBytesConstants.LapDataPacket);
 
-        var playerId = (byte) 0;
+        var vehicleIdx = (byte) 0;
 
         // Position in the packet is the vehicle index; more than 22 entries would overflow the
         // arrays.
@@ -212,15 +212,15 @@ internal class SessionDataCollector
                      .Batch(PacketDataSizeInBytesConstants.LapData)
                      .Select(b => ByteToStructParser.Parse<LapData>(b.ToArray(), PacketDataSizeInBytesConstants.LapData)))
         {
-            lastLapNumByPlayerIdx[playerId]
+            lastLapNumByVehicleIdx[vehicleIdx]
                 = lapData.m_currentLapNum;
 
-            SpeedTrapDatas[playerId]
+            SpeedTrapDatas[vehicleIdx]
                 = new SpeedTrapData(
                     lapData.m_speedTrapFastestSpeed,
                     lapData.m_speedTrapFastestLap);
 
-            playerId++;
+            vehicleIdx++;
         }
     }
 
@@ -251,13 +251,13 @@ internal class SessionDataCollector
 
                 SessionDataHolder.SafetyCarEventDatas.Add(
                     new EventDataWithLapNumOfP1<SafetyCarEventData>(
-                        lastLapNumByPlayerIdx.Max(),
+                        lastLapNumByVehicleIdx.Max(),
                         ByteToStructParser.Parse<SafetyCarEventData>(
                             eventPacket.m_eventDetails, PacketDataSizeInBytesConstants.SafetyCarEventData)));
                 break;
             
             case EventStringCodes.RedFlag:
-                SessionDataHolder.LapOfP1OnRedFlags.Add(lastLapNumByPlayerIdx.Max());
+                SessionDataHolder.LapOfP1OnRedFlags.Add(lastLapNumByVehicleIdx.Max());
                 break;
         }
     }
@@ -267,8 +267,8 @@ internal class SessionDataCollector
     /// </summary>
     private byte LastLapNumOf(int vehicleIdx)
     {
-        return vehicleIdx >= 0 && vehicleIdx < lastLapNumByPlayerIdx.Length
-            ? lastLapNumByPlayerIdx[vehicleIdx]
+        return vehicleIdx >= 0 && vehicleIdx < lastLapNumByVehicleIdx.Length
+            ? lastLapNumByVehicleIdx[vehicleIdx]
             : (byte) 0;
     }
 }

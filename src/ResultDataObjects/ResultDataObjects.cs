@@ -67,7 +67,7 @@ namespace UDPRaceResultScraper.ResultDataObjects
                 StartPosition = finalClassification.m_gridPosition,
                 Points = finalClassification.m_points,
                 StintCount = finalClassification.m_numTyreStints,
-                TyresUsed = finalClassification.m_tyreStintsVisual.Where(GreaterNull).ToList(),
+                TyresUsed = finalClassification.m_tyreStintsVisual.Where(GreaterThanZero).ToList(),
                 RoundsStintsEnded = finalClassification.m_tyreStintsEndLaps.TakeWhile(l => l != 255).Append((byte)255).ToList(),
                 SpeedTrapFastestSpeedKmph = BitConverter.ToSingle(speedTrapData.SpeedTrapFastestSpeedKmph, 0),
                 SpeedTrapFastestLapNum = speedTrapData.SpeedTrapFastestLapNum
@@ -96,7 +96,7 @@ namespace UDPRaceResultScraper.ResultDataObjects
             return driverSessionResultJsonAsObject;
         }
 
-        private static bool GreaterNull(byte value) => value > 0;
+        private static bool GreaterThanZero(byte value) => value > 0;
     }
     
     internal class PenaltyJsonAsObject
