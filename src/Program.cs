@@ -38,7 +38,7 @@ internal class Program
                 {
                     // Each call collects one full session, then the next session starts with fresh
                     // state.
-                    CollectAndBackupAndSendSessionData(config!, udpDataGrammFromLocalReceiver);
+                    CollectAndBackupAndSendSessionData(config, udpDataGrammFromLocalReceiver);
                 }
             }
             catch (Exception e)
@@ -89,7 +89,7 @@ internal class Program
 
         var driverSessionResultJsonAsObjects = new List<DriverSessionResultJsonAsObject>();
 
-        var participantsCount = sessionDataHolder.Participants.Count();
+        var participantsCount = sessionDataHolder.Participants.Count;
 
         var raceNumbersByVehicleIdx = new byte[participantsCount];
 
@@ -118,7 +118,7 @@ internal class Program
 
         // Each part is serialized separately and spliced into one object, then reparsed so it can
         // be formatted two ways.
-        JToken jToken = JToken.Parse(
+        return JToken.Parse(
             "{\"sessionInfo\":" + JsonConvert.SerializeObject(sessionJsonAsObject) +
             ",\"driverSessionResults\":" + JsonConvert.SerializeObject(driverSessionResultJsonAsObjects) +
             ",\"penalties\":" + JsonConvert.SerializeObject(penaltyJsonAsObjects) +
@@ -126,7 +126,6 @@ internal class Program
             ",\"safetyCars\":" + JsonConvert.SerializeObject(safetyCarJsonAsObjects) +
             ",\"redFlagLapNumbersOfP1\":" + JsonConvert.SerializeObject(sessionDataHolder.LapOfP1OnRedFlags) +
             "}");
-        return jToken;
     }
 
     private static List<SafetyCarJsonAsObject> CreateSafetyCarJsonAsObjects(SessionDataHolder sessionDataHolder)

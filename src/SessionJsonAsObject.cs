@@ -1,3 +1,7 @@
+using UDPRaceResultScraper.Specification.Packets;
+
+namespace UDPRaceResultScraper;
+
 /// <summary>
 /// Session summary serialized as "sessionInfo" in the posted JSON; built only through FromStruct.
 /// </summary>
@@ -14,7 +18,7 @@ internal class SessionJsonAsObject
     /// <summary>
     /// SessionID is the session's 4-byte link identifier.
     /// </summary>
-    public static SessionJsonAsObject FromStruct(UDPRaceResultScraper.Specification.Packets.SessionPacket sessionPacket)
+    public static SessionJsonAsObject FromStruct(SessionPacket sessionPacket)
     {
         return new SessionJsonAsObject()
         {
